@@ -1,0 +1,39 @@
+using MvvmCross.DroidX.RecyclerView.ItemTemplates;
+
+using PersonGenerator.Core.Models;
+
+namespace PersonGenerator.Droid {
+    public class PersonTemplateSelector : IMvxTemplateSelector {
+        private const int PersonViewType = 1;
+        private const int AdViewType = 2;
+
+        /// <summary>
+        /// These are fixed layout resource ids returned as-is; they must equal the generated ids
+        /// for the item layouts.
+        /// </summary>
+        private const int PersonItemLayoutId = 2131558483;
+        private const int AdItemLayoutId = 2131558481;
+
+        public int ItemTemplateId { get; set; }
+
+        /// <summary>
+        /// Items other than PersonModel and AdModel get -1, and GetItemLayoutId falls back to
+        /// ItemTemplateId for that type.
+        /// </summary>
+        public int GetItemViewType(object item) {
+            if (item is PersonModel)
+                return PersonViewType;
+            if (item is AdModel)
+                return AdViewType;
+            return -1;
+        }
+
+        public int GetItemLayoutId(int viewType) {
+            if (viewType == PersonViewType)
+                return PersonItemLayoutId;
+            if (viewType == AdViewType)
+                return AdItemLayoutId;
+            return ItemTemplateId;
+        }
+    }
+}
