@@ -126,7 +126,7 @@ namespace PersonGenerator.Core.ViewModels
             logger.LogTrace(TAG + "." + nameof(GenerateResults));
             try
             {
-                var url = "https://randomuser.me/api?nat=" + string.Join(",", SettingsService.CountryCodes) + "&results=" + PERSON_COUNT;
+                var url = SettingsService.ApiUrl + "?nat=" + string.Join(",", SettingsService.CountryCodes) + "&results=" + PERSON_COUNT;
                 // Gender values are joined and lower-cased to match the query format.
                 url += "&gender=" + string.Join(",", SettingsService.SelectedGender).ToLower();
                 

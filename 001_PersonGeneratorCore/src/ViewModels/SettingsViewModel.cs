@@ -66,7 +66,7 @@ namespace PersonGenerator.Core.ViewModels
                 new("France", "fr", SettingsService.CountryCodes.Contains("fr")),
                 new("Germany", "de", SettingsService.CountryCodes.Contains("de")),
                 new("Great Britain", "gb", SettingsService.CountryCodes.Contains("gb")),
-                new("Iceland", "ie", SettingsService.CountryCodes.Contains("ie")),
+                new("Ireland", "ie", SettingsService.CountryCodes.Contains("ie")),
                 new("Iran", "ir", SettingsService.CountryCodes.Contains("ir")),
                 new("New Zealand", "nz", SettingsService.CountryCodes.Contains("nz")),
                 new("Netherlands", "nl", SettingsService.CountryCodes.Contains("nl")),

@@ -9,7 +9,7 @@ namespace PersonGenerator.Droid.Services
     /// <summary>
     /// Serilog sink that writes to Firebase Crashlytics.
     /// </summary>
-    public class CrashlyticsLogger : ILogEventSink
+    public partial class CrashlyticsLogger : ILogEventSink
     {
         private readonly IFormatProvider _formatProvider;
 
@@ -48,7 +48,7 @@ namespace PersonGenerator.Droid.Services
                     // plain messages only go into the breadcrumb log.
                     if (logEvent.Exception != null)
                     {
-                        crashlytics.RecordException(Throwable.FromException(logEvent.Exception));
+                        crashlytics.RecordException(Throwable.FromException(Recordable(logEvent.Exception)));
                     }
                     break;
 
@@ -56,7 +56,7 @@ namespace PersonGenerator.Droid.Services
                     crashlytics.Log("FATAL: " + message);
                     if (logEvent.Exception != null)
                     {
-                        crashlytics.RecordException(Throwable.FromException(logEvent.Exception));
+                        crashlytics.RecordException(Throwable.FromException(Recordable(logEvent.Exception)));
                     }
                     break;
             }

@@ -29,6 +29,7 @@ namespace PersonGenerator.Droid.Views {
         #region Constructors
 
         public BaseViewModel BaseViewModel => this.ViewModel as BaseViewModel;
+        public ILogger logger => BaseViewModel?.logger;
         public string TAG => GetType().Name;
         public bool DoubleClickToCloseView { get; set; }
 

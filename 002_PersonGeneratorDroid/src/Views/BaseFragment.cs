@@ -22,6 +22,8 @@ namespace PersonGenerator.Droid.Views {
 
         public BaseViewModel BaseViewModel => this.ViewModel as BaseViewModel;
 
+        public ILogger logger => BaseViewModel?.logger;
+
         public string TAG => this.GetType().Name;
 
         #endregion

@@ -116,9 +116,9 @@ namespace PersonGenerator.Droid.Views
 
                             foreach (var line in csv)
                             {
-                                // Encoding with ASCII turns every non-ASCII character into '?'.
-                                outputStream.Write(System.Text.Encoding.ASCII.GetBytes(line));
-                                outputStream.Write(System.Text.Encoding.ASCII.GetBytes("\n"));
+                                // Encoded as UTF-8, so names with accents or other scripts stay intact.
+                                outputStream.Write(System.Text.Encoding.UTF8.GetBytes(line));
+                                outputStream.Write(System.Text.Encoding.UTF8.GetBytes("\n"));
                             }
                             outputStream.Close();
                             documentFile.Close();

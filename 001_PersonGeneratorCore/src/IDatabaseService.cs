@@ -1,0 +1,8 @@
+using SQLite;
+
+namespace PersonGenerator.Core;
+
+public interface IDatabaseService
+{
+    SQLiteAsyncConnection Connection { get; }
+}
