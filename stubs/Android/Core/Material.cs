@@ -27,9 +27,10 @@ namespace Google.Android.Material.Navigation
         {
             if (attrs.GetAttributeValue(AppNs, "menu") is { } menu)
                 new MenuInflater(context).Inflate(ResourceId(menu), Menu);
+            Menu.GetItem(0).SetChecked(true);
         }
 
-        public IMenu Menu { get; } = new Menu();
+        public IMenu Menu { get; } = new Menu { SingleChecked = true };
 
         public void SetOnItemSelectedListener(IOnItemSelectedListener listener) => _listener = listener;
 

@@ -179,6 +179,8 @@ namespace Android.Views
     public class Menu : Java.Lang.Object, IMenu
     {
         public List<IMenuItem> Items { get; } = new();
+        /// <summary>Whether checking one item unchecks the others (a navigation bar's menu).</summary>
+        public bool SingleChecked { get; set; }
 
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
         public IMenuItem GetItem(int index) => Items[index];
@@ -194,8 +196,12 @@ namespace Android.Views
         public View ActionView { get; init; }
         public bool IsChecked { get; private set; }
 
+        public Menu Owner { get; init; }
+
         public IMenuItem SetChecked(bool @checked)
         {
+            if (@checked && Owner?.SingleChecked == true)
+                foreach (var item in Owner.Items.OfType<MenuItem>()) item.IsChecked = false;
             IsChecked = @checked;
             return this;
         }
@@ -216,6 +222,7 @@ namespace Android.Views
                 var actionViewClass = (string)item.Attribute(app + "actionViewClass");
                 ((Menu)menu).Items.Add(new MenuItem
                 {
+                    Owner = (Menu)menu,
                     ItemId = View.ResourceId((string)item.Attribute(android + "id")),
                     Title = (string)item.Attribute(android + "title"),
                     Icon = item.Attribute(android + "icon") is { } icon ? new Drawable { Name = icon.Value.Split('/').Last() } : null,

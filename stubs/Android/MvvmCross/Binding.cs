@@ -225,7 +225,8 @@ namespace MvvmCross.Binding.BindingContext
             var value = _source;
             foreach (var name in _path)
             {
-                if (value == null) break;
+                // Nothing is set while the path cannot be followed (no source yet, or a null on the way).
+                if (value == null) return;
                 if (value is INotifyPropertyChanged notifying)
                 {
                     notifying.PropertyChanged += OnPropertyChanged;

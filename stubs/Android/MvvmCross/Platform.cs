@@ -452,9 +452,8 @@ namespace MvvmCross.DroidX.RecyclerView
                 {
                     var layout = ItemTemplateSelector.GetItemLayoutId(ItemTemplateSelector.GetItemViewType(item));
                     var row = LayoutInflater.From(Context).Inflate(layout, null);
-                    holder = new MvxRecyclerViewHolder(row, new MvxTaskBasedBindingContext());
+                    holder = new MvxRecyclerViewHolder(row, new MvxTaskBasedBindingContext { DataContext = item });
                     holder.BindingContext.Bind(row);
-                    holder.BindingContext.DataContext = item;
                 }
                 _holders.Add(holder);
             }
