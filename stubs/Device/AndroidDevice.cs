@@ -90,6 +90,14 @@ public sealed class AndroidDevice : IDisposable
 
     public T Find<T>(string id) where T : View => FindView(id) as T;
 
+    /// <summary>What the "screen" command prints.</summary>
+    public string Screen()
+    {
+        var text = "";
+        OnUiThread(() => text = global::Device.Screen.Describe());
+        return text;
+    }
+
     public void Dispose()
     {
         _watcher.Dispose();
@@ -107,7 +115,7 @@ public sealed class AndroidDevice : IDisposable
         int Row() => int.Parse(args[1]);
         switch (words[0])
         {
-            case "screen": Console.Write(Screen.Describe()); break;
+            case "screen": Console.Write(global::Device.Screen.Describe()); break;
             case "tap": Tap(args[0], args.Length > 1 ? Row() : null); break;
             case "longtap": Find<MvxRecyclerView>(args[0]).PerformItemClick(Row(), true); break;
             case "type": ((TextView)FindView(args[0])).Text = words[1].Split(' ', 2).ElementAtOrDefault(1) ?? ""; break;
@@ -139,7 +147,7 @@ public sealed class AndroidDevice : IDisposable
             Find<MvxRecyclerView>(id).PerformItemClick(position, false);
             return;
         }
-        var nav = Screen.Views(ActivityThread.TopActivity.ContentView).OfType<Google.Android.Material.Navigation.NavigationBarView>()
+        var nav = global::Device.Screen.Views(ActivityThread.TopActivity.ContentView).OfType<Google.Android.Material.Navigation.NavigationBarView>()
             .FirstOrDefault(n => n.Menu.FindItem(Id(id)) != null);
         if (nav != null)
         {
@@ -161,8 +169,8 @@ public sealed class AndroidDevice : IDisposable
     private static int Id(string name) => Application.Context.Resources.GetIdentifier(name, "id", null);
 
     // The open dialog's views come first, then the visible views of the top activity.
-    private static View FindView(string id) => (AlertDialog.Current?.View is { } dialogView ? Screen.Views(dialogView) : Enumerable.Empty<View>())
-        .Concat(Screen.Views(ActivityThread.TopActivity?.ContentView)).FirstOrDefault(v => v.Id == Id(id) && v.Id != 0);
+    private static View FindView(string id) => (AlertDialog.Current?.View is { } dialogView ? global::Device.Screen.Views(dialogView) : Enumerable.Empty<View>())
+        .Concat(global::Device.Screen.Views(ActivityThread.TopActivity?.ContentView)).FirstOrDefault(v => v.Id == Id(id) && v.Id != 0);
 
     private static (Result, Intent) OpenExternal(Intent intent)
     {
@@ -175,6 +183,11 @@ public sealed class AndroidDevice : IDisposable
 
     private void OnUiThread(Action action)
     {
+        if (Looper.MainLooper.IsCurrentThread)
+        {
+            action();
+            return;
+        }
         using var done = new ManualResetEventSlim();
         Exception error = null;
         Looper.MainLooper.Post(() =>

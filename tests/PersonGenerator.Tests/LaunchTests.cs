@@ -1,0 +1,49 @@
+using Android.App;
+using Microsoft.Maui.Storage;
+using PersonGenerator.Core;
+using PersonGenerator.Droid.Views;
+using Xunit;
+
+namespace PersonGenerator.Tests;
+
+public class LaunchTests(PeopleApiFixture fixture) : DeviceTest(fixture)
+{
+    private const string LegacyFavorite = """[{"Person":{"gender":"female","name":{"first":"Zoé","last":"Lefèvre"},"location":{"street":{"number":3,"name":"Rue Haute"},"city":"Lyon","state":"Rhône","postcode":69001},"email":"zoe.lefevre@example.com","login":{"username":"u","password":"p"},"dob":{"date":"1990-01-01T00:00:00Z","age":36},"phone":"1","picture":{"large":"l","medium":"m","thumbnail":"t"},"nat":"FR"},"IsFavorite":true}]""";
+
+    [Fact]
+    public void FirstRun_ImportsLegacyFavorites_ThenAsksForPrivacy_AndARestartGoesStraightToMain()
+    {
+        Start(false, ("Favorite", LegacyFavorite));
+
+        Assert.Contains("ad: app open shown", Device.Output);
+        Assert.IsType<PrivacyActivity>(Top);
+        Assert.Equal(1, SettingsService.AppRunCount);
+        Assert.Equal("", SettingsService.Favorite);
+
+        Start(("AppRunCount", "10"));
+        Assert.Single(ActivityThread.Stack);
+        Assert.Equal(11, SettingsService.AppRunCount);
+        WaitForOutput("ad: consent form shown");
+        Assert.Contains("ad: banner loaded", Device.Output);
+        Assert.Contains("intent: store review", Device.Output);
+        Assert.Contains(Device.Log, l => l.StartsWith("log: I ") && l.Contains("ConsentManager"));
+        Assert.Contains("0: Zoé Lefèvre | zoe.lefevre@example.com | FR", Run("tap tab_favorite", "screen"));
+    }
+
+    [Fact]
+    public void Privacy_NeedsTheTick_ShowsThePolicy_AndOpensMainWithTheBackStackCleared()
+    {
+        Start(false);
+
+        Assert.Contains("toast: Please approve the privacy policy to continue", Run("tap privacy_continue"));
+        Assert.Contains("web: https://www.privacy-host.example/apps/person-generator/privacy-policy.html", Run("tap privacy_link"));
+        Assert.IsType<BrowserActivity>(Top);
+        Run("back");
+        Assert.IsType<PrivacyActivity>(Top);
+
+        Run("tap privacy_checkbox", "tap privacy_continue");
+        WaitForScreen("activity: MainActivity");
+        Assert.Single(ActivityThread.Stack);
+        Assert.True(Preferences.Get(nameof(SettingsService.IsPrivacyConfirmed), false));
+    }
+}
