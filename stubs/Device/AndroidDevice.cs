@@ -48,19 +48,27 @@ public sealed class AndroidDevice : IDisposable
         _out.Clear();
         _err.Clear();
         SQLite.SQLiteAsyncConnection.ResetPool();
-        if (fresh && Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
-        if (fresh && Directory.Exists(Downloads)) Directory.Delete(Downloads, true);
+        if (fresh) Wipe(DataDir);
+        if (fresh) Wipe(Downloads);
         Directory.CreateDirectory(DataDir + "/files");
         Directory.CreateDirectory(DataDir + "/shared_prefs");
         Preferences.StorageFile = DataDir + "/shared_prefs/preferences.json";
         foreach (var (key, value) in prefs ?? new Dictionary<string, string>()) Preferences.Set(key, value);
         Build.VERSION.SdkInt = (BuildVersionCodes)(api ?? 34);
-        ActivityThread.Online = true;
+        if (fresh) ActivityThread.Online = true;
         ActivityThread.ExternalActivity = OpenExternal;
         var device = new AndroidDevice();
         device.OnUiThread(() => ActivityThread.Launch(Assembly.Load("PersonGenerator.Droid")));
         device.Settle();
         return device;
+    }
+
+    // A folder of an app that has just stopped may still be written to for a moment.
+    private static void Wipe(string folder)
+    {
+        for (var attempt = 0; Directory.Exists(folder); attempt++)
+            try { Directory.Delete(folder, true); }
+            catch (IOException) when (attempt < 20) { Thread.Sleep(100); }
     }
 
     /// <summary>Runs one typed command and waits until the app is quiet again.</summary>
@@ -107,6 +115,9 @@ public sealed class AndroidDevice : IDisposable
             AlertDialog.Current?.Dismiss();
             Snackbar.Current?.Dismiss();
         });
+        // The app's background work (loads, database writes) ends before the device is off.
+        Settle();
+        SQLite.SQLiteAsyncConnection.ResetPool();
     }
 
     private void Execute(string[] words, string line)
@@ -243,6 +254,17 @@ public sealed class AndroidDevice : IDisposable
                 }
                 else _line.Append(value);
             }
+        }
+
+        // Whole writes are kept together, so lines from other threads do not interleave.
+        public override void Write(string value)
+        {
+            lock (_lines) foreach (var c in value ?? "") Write(c);
+        }
+
+        public override void WriteLine(string value)
+        {
+            lock (_lines) Write(value + "\n");
         }
 
         public override void Flush() { if (Echo) inner.Flush(); }

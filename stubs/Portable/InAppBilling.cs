@@ -65,6 +65,12 @@ public class InAppBillingImplementation : IInAppBilling
         }
     }
 
+    /// <summary>A test takes back the purchases it recorded.</summary>
+    public static void ClearPurchases()
+    {
+        lock (_owned) _owned.Clear();
+    }
+
     private static List<InAppBillingPurchase> Owned(ItemType itemType)
     {
         lock (_owned) return itemType == ItemType.InAppPurchase ? _owned.ToList() : new();

@@ -21,6 +21,7 @@ public abstract class DeviceTest : IDisposable
 {
     protected readonly PeopleApiServer Api;
     protected AndroidDevice Device;
+    protected int? ApiLevel;
 
     protected DeviceTest(PeopleApiFixture fixture) => Api = fixture.Server;
 
@@ -33,7 +34,7 @@ public abstract class DeviceTest : IDisposable
         var values = new Dictionary<string, string> { ["ApiUrl"] = Api.ApiUrl };
         if (privacyConfirmed) values["IsPrivacyConfirmed"] = "True";
         foreach (var (key, value) in prefs) values[key] = value;
-        Device = AndroidDevice.Start(values, fresh: Device == null);
+        Device = AndroidDevice.Start(values, ApiLevel, fresh: Device == null);
         WaitForScreen(privacyConfirmed ? "activity: MainActivity" : "activity: PrivacyActivity");
     }
 
