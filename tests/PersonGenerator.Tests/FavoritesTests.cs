@@ -14,16 +14,17 @@ public class FavoritesTests(PeopleApiFixture fixture) : DeviceTest(fixture)
 
     private static int Stored() => Task.Run(() => new Repository<FavoriteEntity>(Mvx.IoCProvider.Resolve<IDatabaseService>().Connection).Get<FavoriteEntity>()).Result.Count;
 
-    /// <summary>Starts the app, stores the first people of the generator list as favourites and opens the Favorites tab.</summary>
+    /// <summary>Starts the app, stores people of the generator list (of both genders) as favourites and opens the Favorites tab.</summary>
     private List<Person> StartWithFavorites(int count, params (string, string)[] prefs)
     {
         Start(prefs);
         WaitForScreen("recycler_view: 21 rows");
-        var people = Device.Find<MvxRecyclerView>("recycler_view").Rows.Take(count).Select(r => ((PersonModel)r.DataContext).Person).ToList();
-        for (var i = 0; i < count; i++) Run($"longtap recycler_view {i}");
+        var all = Device.Find<MvxRecyclerView>("recycler_view").Rows.Take(20).Select((r, i) => (Person: ((PersonModel)r.DataContext).Person, Row: i)).ToList();
+        var chosen = all.Where(x => x.Person.Gender == "female").Take(count / 2).Concat(all.Where(x => x.Person.Gender == "male")).Take(count).OrderBy(x => x.Row).ToList();
+        foreach (var (_, row) in chosen) Run($"longtap recycler_view {row}");
         Run("tap tab_favorite");
         WaitForScreen($"recycler_view: {count} rows");
-        return people;
+        return chosen.Select(x => x.Person).ToList();
     }
 
     [Fact]
@@ -55,6 +56,10 @@ public class FavoritesTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         WaitForScreen("menu: menu_search");
         Assert.All(Listed, f => Assert.Equal("female", f.Person.Gender));
         Assert.Equal(Listed.Select(f => f.Person.Dob.Age).Order(), Listed.Select(f => f.Person.Dob.Age));
+
+        var first = Listed[0].Fullname;
+        Run("tap recycler_view 0");
+        WaitForScreen($"fullname: {first}\n");
     }
 
     [Fact]

@@ -1,5 +1,9 @@
 using Android.App;
+using Firebase.Crashlytics;
 using Microsoft.Maui.Storage;
+using PersonGenerator.Droid.Services;
+using Serilog.Events;
+using Serilog.Parsing;
 using PersonGenerator.Core;
 using PersonGenerator.Droid.Views;
 using Xunit;
@@ -27,6 +31,7 @@ public class LaunchTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         Assert.Contains("ad: banner loaded", Device.Output);
         Assert.Contains("intent: store review", Device.Output);
         Assert.Contains(Device.Log, l => l.StartsWith("log: I ") && l.Contains("ConsentManager"));
+        Assert.Contains(FirebaseCrashlytics.Instance.Records, r => r is "INFO: ConsentManager.OnConsentInfoUpdateSuccess");
         Assert.Contains("0: Zoé Lefèvre | zoe.lefevre@example.com | FR", Run("tap tab_favorite", "screen"));
     }
 
@@ -45,5 +50,25 @@ public class LaunchTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         WaitForScreen("activity: MainActivity");
         Assert.Single(ActivityThread.Stack);
         Assert.True(Preferences.Get(nameof(SettingsService.IsPrivacyConfirmed), false));
+    }
+
+    [Fact]
+    public void CrashlyticsLogger_RecordsAPlainExceptionWithItsStackTraceInTheMessage_AndOthersAsTheyAre()
+    {
+        var sink = new CrashlyticsLogger(null);
+        void Emit(LogEventLevel level, Exception e) =>
+            sink.Emit(new LogEvent(DateTimeOffset.Now, level, e, new MessageTemplateParser().Parse("failed"), []));
+        Exception Thrown(Exception e) { try { throw e; } catch (Exception caught) { return caught; } }
+        var records = FirebaseCrashlytics.Instance.Records;
+        var before = records.Count;
+
+        Emit(LogEventLevel.Verbose, null);
+        Assert.Equal(before, records.Count);
+        var plain = Thrown(new Exception("boom"));
+        Emit(LogEventLevel.Error, plain);
+        Assert.Equal("ERROR: failed", records[before]);
+        Assert.StartsWith($"{typeof(CrashlyticsLogger.ExceptionWithNoStackTrace).FullName}: CrashlyticsLogger Exception: boom\n{plain.StackTrace}", ((Exception)records[before + 1]).Message);
+        Emit(LogEventLevel.Fatal, Thrown(new InvalidOperationException("bad")));
+        Assert.StartsWith("System.InvalidOperationException: bad", ((Exception)records[before + 3]).Message);
     }
 }
