@@ -9,7 +9,6 @@ public interface IMvxPlugin
 public interface IMvxPluginManager
 {
     void EnsurePluginLoaded<TPlugin>(bool forceLoad = false) where TPlugin : IMvxPlugin;
-    bool IsPluginLoaded<TPlugin>() where TPlugin : IMvxPlugin;
 }
 
 public class MvxPluginManager : IMvxPluginManager
@@ -24,10 +23,5 @@ public class MvxPluginManager : IMvxPluginManager
             if (!_loaded.Add(typeof(TPlugin))) return;
         }
         ((IMvxPlugin)Activator.CreateInstance(typeof(TPlugin))).Load();
-    }
-
-    public bool IsPluginLoaded<TPlugin>() where TPlugin : IMvxPlugin
-    {
-        lock (_loaded) return _loaded.Contains(typeof(TPlugin));
     }
 }

@@ -30,11 +30,6 @@ public static class Preferences
         File.WriteAllText(_storageFile, JsonSerializer.Serialize(_values));
     }
 
-    public static bool ContainsKey(string key)
-    {
-        lock (_lock) return Values.ContainsKey(key);
-    }
-
     public static T Get<T>(string key, T defaultValue)
     {
         string text;
@@ -67,15 +62,6 @@ public static class Preferences
         lock (_lock)
         {
             if (Values.Remove(key)) Save();
-        }
-    }
-
-    public static void Clear()
-    {
-        lock (_lock)
-        {
-            Values.Clear();
-            Save();
         }
     }
 }
