@@ -74,7 +74,9 @@ public sealed class AndroidDevice : IDisposable
     /// <summary>Runs one typed command and waits until the app is quiet again.</summary>
     public void Run(string line)
     {
-        OnUiThread(() =>
+        // A pause leaves the UI thread free for what the app does meanwhile.
+        if (line.Trim().Split(' ') is ["wait", var ms] && int.TryParse(ms, out var pause)) Thread.Sleep(pause);
+        else OnUiThread(() =>
         {
             try { Execute(line.Trim().Split(' ', 2), line); }
             catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
@@ -142,7 +144,6 @@ public sealed class AndroidDevice : IDisposable
                 if (AlertDialog.Current is { } dialog) dialog.Cancel();
                 else ActivityThread.TopActivity?.OnBackPressed();
                 break;
-            case "wait": Looper.MainLooper.Post(() => { }); Thread.Sleep(int.Parse(args[0])); break;
             case "offline": ActivityThread.Online = false; break;
             case "online": ActivityThread.Online = true; break;
             case "background": ActivityThread.Background(); break;

@@ -11,13 +11,7 @@ namespace Android.Gms.Ads.AppOpen
         public static void Load(Context context, string adUnitId, AdRequest request, AppOpenAdLoadCallback loadCallback) =>
             AdsThread.DeliverLoaded(loadCallback, new AppOpenAd());
 
-        public void Show(Activity activity)
-        {
-            Console.WriteLine("ad: app open shown");
-            var callback = FullScreenContentCallback;
-            callback?.OnAdShowedFullScreenContent();
-            AdsThread.Post(() => callback?.OnAdDismissedFullScreenContent());
-        }
+        public void Show(Activity activity) => AdsThread.Show("app open", FullScreenContentCallback);
 
         /// <summary>OnAdLoaded(AppOpenAd) is declared by the app's subclass and reached by reflection.</summary>
         public abstract class AppOpenAdLoadCallback : Java.Lang.Object
@@ -36,13 +30,7 @@ namespace Android.Gms.Ads.Interstitial
         public static void Load(Context context, string adUnitId, AdRequest request, InterstitialAdLoadCallback loadCallback) =>
             AdsThread.DeliverLoaded(loadCallback, new InterstitialAd());
 
-        public void Show(Activity activity)
-        {
-            Console.WriteLine("ad: interstitial shown");
-            var callback = FullScreenContentCallback;
-            callback?.OnAdShowedFullScreenContent();
-            AdsThread.Post(() => callback?.OnAdDismissedFullScreenContent());
-        }
+        public void Show(Activity activity) => AdsThread.Show("interstitial", FullScreenContentCallback);
     }
 
     /// <summary>OnAdLoaded(InterstitialAd) is declared by the app's subclass and reached by reflection.</summary>

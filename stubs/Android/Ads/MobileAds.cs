@@ -11,6 +11,14 @@ namespace Android.Gms.Ads
     {
         public static void Post(Action action) => new Handler(Looper.MainLooper).Post(action);
 
+        /// <summary>A blank full-screen ad: it shows, and closes at once.</summary>
+        public static void Show(string format, FullScreenContentCallback callback)
+        {
+            Console.WriteLine($"ad: {format} shown");
+            callback?.OnAdShowedFullScreenContent();
+            Post(() => callback?.OnAdDismissedFullScreenContent());
+        }
+
         /// <summary>Calls the app's own public OnAdLoaded(ad), as the Java side's registered method does.</summary>
         public static void DeliverLoaded(object callback, object ad) => Post(() =>
             callback.GetType().GetMethod("OnAdLoaded", new[] { ad.GetType() })

@@ -80,11 +80,7 @@ namespace Android.App
         public View FindViewById(int id) => ContentView?.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
 
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread) action();
-            else Looper.MainLooper.Post(action);
-        }
+        public void RunOnUiThread(Action action) => Looper.MainLooper.Run(action);
 
         public void Finish() => ActivityThread.Finish(this);
         public void Recreate() => ActivityThread.Recreate(this);

@@ -50,6 +50,13 @@ namespace Android.OS
 
         public void Post(Action action) => _queue.Add(action);
 
+        /// <summary>Runs the action now when on the main thread, else queues it there.</summary>
+        public void Run(Action action)
+        {
+            if (IsCurrentThread) action();
+            else Post(action);
+        }
+
         /// <summary>Runs the queue on a new thread for the life of the process.</summary>
         public void Prepare()
         {

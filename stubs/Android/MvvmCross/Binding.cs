@@ -235,8 +235,7 @@ namespace MvvmCross.Binding.BindingContext
                 value = value.GetType().GetProperty(name)?.GetValue(value);
             }
             if (_converter != null) value = _converter.Convert(value, _target.TargetValueType, _parameter, CultureInfo.CurrentUICulture);
-            if (Looper.MainLooper.IsCurrentThread) _target.SetValue(value);
-            else Looper.MainLooper.Post(() => _target.SetValue(value));
+            Looper.MainLooper.Run(() => _target.SetValue(value));
         }
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)

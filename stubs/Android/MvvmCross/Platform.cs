@@ -432,11 +432,7 @@ namespace MvvmCross.DroidX.RecyclerView
             else _holders[position].ItemView.PerformClick();
         }
 
-        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (Looper.MainLooper.IsCurrentThread) Refresh();
-            else Looper.MainLooper.Post(Refresh);
-        }
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Looper.MainLooper.Run(Refresh);
 
         // Makes one bound row per item, keeping the rows of items that are still there.
         private void Refresh()
