@@ -53,7 +53,9 @@ public sealed class AndroidDevice : IDisposable
         Directory.CreateDirectory(DataDir + "/files");
         Directory.CreateDirectory(DataDir + "/shared_prefs");
         Preferences.StorageFile = DataDir + "/shared_prefs/preferences.json";
-        foreach (var (key, value) in prefs ?? new Dictionary<string, string>()) Preferences.Set(key, value);
+        foreach (var (key, value) in prefs ?? new Dictionary<string, string>())
+            if (key == nameof(PersonGenerator.Core.SettingsService.IsDisabledAds)) Console.WriteLine("pref: the ad-removal purchase can't be preset; starting without it");
+            else Preferences.Set(key, value);
         Build.VERSION.SdkInt = (BuildVersionCodes)(api ?? 34);
         if (fresh) ActivityThread.Online = true;
         ActivityThread.ExternalActivity = OpenExternal;
