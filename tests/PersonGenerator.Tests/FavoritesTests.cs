@@ -125,5 +125,40 @@ public class FavoritesTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         Assert.Equal(people.Select(p => p.Name.ToString()).Order(), lines.Skip(1).Select(l => l.Split(',')[0]).Order());
     }
 
+    /// <summary>A favourite as the legacy settings JSON holds it.</summary>
+    private static string Legacy(string first, string last, string email, DateTime dob, int age) =>
+        $$"""{"Person":{"gender":"female","name":{"first":"{{first}}","last":"{{last}}"},"location":{"street":{"number":1,"name":"Rue Haute"},"city":"Lyon","state":"Rhône","postcode":69001},"email":"{{email}}","login":{"username":"u","password":"p"},"dob":{"date":"{{dob:yyyy-MM-dd}}T12:00:00Z","age":{{age}}},"phone":"1","picture":{"large":"l","medium":"m","thumbnail":"t"},"nat":"FR"},"IsFavorite":true}""";
+
+    [Fact]
+    public void SortByName_OrdersTheFullnames()
+    {
+        Start(("Favorite", $"[{Legacy("Zoe", "Able", "a@example.com", new DateTime(1990, 1, 1), 36)},{Legacy("Anna", "Zed", "z@example.com", new DateTime(1991, 1, 1), 35)}]"));
+        Run("tap tab_favorite");
+        WaitForScreen("recycler_view: 2 rows");
+
+        Run("menu menu_sort", "pick 0", "press positive");
+        Assert.Equal(["Anna Zed", "Zoe Able"], Listed.Select(f => f.Fullname));
+        Run("menu menu_sort", "pick 1", "press positive");
+        Assert.Equal(["Zoe Able", "Anna Zed"], Listed.Select(f => f.Fullname));
+    }
+
+    [Fact]
+    public void ABirthdayStillToComeThisYear_GivesTheBirthDateOfTheShownAge_InTheDetailsAndTheCsv()
+    {
+        // The 30th birthday is tomorrow, so the person is 29 today.
+        var dob = DateTime.Today.AddYears(-30).AddDays(1);
+        Start(("Favorite", $"[{Legacy("Zoe", "Able", "zoe.able@example.com", dob, 29)}]"));
+        Run("tap tab_favorite");
+        WaitForScreen("recycler_view: 1 rows");
+
+        var file = ExportFile;
+        Run("menu menu_export");
+        WaitForOutput("toast: File has been successfully saved in downloads folder.");
+        Assert.Equal(dob.ToShortDateString(), File.ReadAllLines(file)[1].Split(',')[4]);
+
+        Run("tap recycler_view 0");
+        WaitForScreen($"3: Age | 29\n    4: Date of birth | {dob.ToShortDateString()}\n");
+    }
+
     private static string ExportFile => Path.Combine(AndroidDevice.Downloads, $"persons_{DateTime.Now.ToShortDateString().Replace("/", "-")}.csv");
 }

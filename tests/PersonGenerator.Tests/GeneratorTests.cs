@@ -63,11 +63,8 @@ public class GeneratorTests(PeopleApiFixture fixture) : DeviceTest(fixture)
     public void Details_ShowTheTabs_CopyAValue_OpenThePhoto_AndFavoriteFromTheMenu()
     {
         StartWithList();
-        var people = People().Take(10).ToList();
-        // The app shows the birth date in the year Now.Year - age, which is right only once the birthday is past.
-        var found = people.FindIndex(m => m.Person.Dob.Date.AddYears(m.Person.Dob.Age).Year == DateTime.Now.Year);
-        var i = Math.Max(0, found);
-        var p = people[i].Person;
+        var i = 2;
+        var p = People()[i].Person;
 
         Run($"tap recycler_view {i}");
         WaitForScreen("activity: PersonDetailsActivity");
@@ -76,8 +73,7 @@ public class GeneratorTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         Assert.Contains($"recyclerView_1: 6 rows\n    0: Fullname | {p.Name}", screen);
         Assert.Contains($"3: Age | {p.Dob.Age}\n", screen);
         var dob = DateTime.Parse(Regex.Match(screen, @"Date of birth \| (\S+)").Groups[1].Value);
-        Assert.Equal(p.Dob.Date.ToString("MM-dd"), dob.ToString("MM-dd"));
-        if (found >= 0) Assert.Equal(p.Dob.Date.Date, dob);
+        Assert.Equal(p.Dob.Date.Date, dob);
 
         Run("tap emailImageButton");
         WaitForScreen("recyclerView_2: 4 rows");

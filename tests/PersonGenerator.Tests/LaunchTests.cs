@@ -36,6 +36,15 @@ public class LaunchTests(PeopleApiFixture fixture) : DeviceTest(fixture)
     }
 
     [Fact]
+    public void UnreadableLegacyFavorites_AreKept_AndTheLaunchGoesOnToMain()
+    {
+        Start(("Favorite", "{broken"));
+
+        Assert.Equal("{broken", SettingsService.Favorite);
+        Assert.Equal(1, SettingsService.AppRunCount);
+    }
+
+    [Fact]
     public void Privacy_NeedsTheTick_ShowsThePolicy_AndOpensMainWithTheBackStackCleared()
     {
         Start(false);

@@ -37,6 +37,7 @@ public class SettingsTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         Assert.EndsWith("&gender=male", Api.Requests.Last());
 
         Run("tap tab_settings", "tap countries");
+        Assert.Contains("  8 [x] Ireland\n", Screen());
         for (var i = 2; i < 17; i++) Run($"pick {i}");
         Run("press positive", "tap tab_generator");
         Assert.Equal(["au", "br"], SettingsService.CountryCodes);

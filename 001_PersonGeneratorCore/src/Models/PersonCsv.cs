@@ -17,7 +17,7 @@ public class PersonCsv
         Firstname = person.Name.First.FirstCharToUpper();
         Surname = person.Name.Last.FirstCharToUpper();
         Age = age;
-        DateOfBirth = birthday.AddYears(DateTime.Now.Year - age - birthday.Year).ToShortDateString();
+        DateOfBirth = birthday.AddYears(DateTime.Now.Year - age - birthday.Year - (birthday.AddYears(DateTime.Now.Year - birthday.Year) > DateTime.Today ? 1 : 0)).ToShortDateString();
         Gender = person.Gender.FirstCharToUpper();
         Email = person.Email;
         Phone = person.Phone;

@@ -213,10 +213,10 @@ public class FavoriteViewModel : BaseViewModel
         switch (SettingsService.SelectedSortType)
         {
             case SortType.NameAsc:
-                Results = new MvxObservableCollection<FavoriteModel>(Results.OrderBy(x => x.Email));
+                Results = new MvxObservableCollection<FavoriteModel>(Results.OrderBy(x => x.Fullname));
                 break;
             case SortType.NameDesc:
-                Results = new MvxObservableCollection<FavoriteModel>(Results.OrderByDescending(x => x.Email));
+                Results = new MvxObservableCollection<FavoriteModel>(Results.OrderByDescending(x => x.Fullname));
                 break;
             case SortType.CountryAsc:
                 Results = new MvxObservableCollection<FavoriteModel>(Results.OrderBy(x => x.Person.Nat));
@@ -305,9 +305,8 @@ public class FavoriteViewModel : BaseViewModel
                 await NavigationService.Navigate<PersonDetailsViewModel, PersonModel>(new PersonModel(selectedPerson));
                 break;
             case "RemoveAll":
-                // The async lambda makes ForEach return before the deletes finish; the publish and
-                // Clear below do not wait for them.
-                allResults.ForEach(async x => await _favoriteRepository.Delete(x.Entity));
+                // Every delete is awaited before the publish and Clear below.
+                await Task.WhenAll(allResults.Select(x => _favoriteRepository.Delete(x.Entity)));
                 messenger.Publish(new UpdateFavoriteMessage(this, allResults.Select(x => x.Id).ToList()));
 
                 allResults.Clear();

@@ -130,11 +130,17 @@ namespace PersonGenerator.Core.ViewModels
                 // Gender values are joined and lower-cased to match the query format.
                 url += "&gender=" + string.Join(",", SettingsService.SelectedGender).ToLower();
                 
-                var httpClient = new HttpClient();
-                var response = await httpClient.GetAsync(url);
+                // A reload that replaces Results while this fetch runs owns the list from then on.
+                var results = this.Results;
+                using var httpClient = new HttpClient();
+                using var response = await httpClient.GetAsync(url);
                 response.EnsureSuccessStatusCode();
 
                 var content = await response.Content.ReadAsStringAsync();
+                if (results != this.Results)
+                {
+                    return;
+                }
 
                 // Any rows already in Results are kept and the new batch is appended;
                 // RefreshCommand clears first, while SetData replaces Results with an empty

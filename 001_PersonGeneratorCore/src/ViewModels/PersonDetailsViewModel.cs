@@ -58,7 +58,8 @@ namespace PersonGenerator.Core.ViewModels
             Fullname = $"{model.Person.Name}";
             Flag =model.Person.Nat.ToLower();
             // Age comes from a helper that also takes gender and the thumbnail, so it can differ
-            // from Dob.Age; the birth date below is shifted to agree with it.
+            // from Dob.Age; the birth date below is shifted to agree with it, a year further back
+            // while this year's birthday is still to come.
             var age = Helpers.GetAge(model.Person.Gender,model.Person.Picture.Thumbnail.ToString(), model.Person.Dob.Age);
             var birthday = model.Person.Dob.Date.Date;
             UserData = new MvxObservableCollection<PersonDetailModel>
@@ -67,7 +68,7 @@ namespace PersonGenerator.Core.ViewModels
                 new PersonDetailModel("Firstname", model.Person.Name.First.FirstCharToUpper(), helperService, popupService),
                 new PersonDetailModel("Surname", model.Person.Name.Last.FirstCharToUpper(), helperService, popupService),
                 new PersonDetailModel("Age", age.ToString(), helperService, popupService),
-                new PersonDetailModel("Date of birth", birthday.AddYears(DateTime.Now.Year - age - birthday.Year).ToShortDateString(), helperService, popupService),
+                new PersonDetailModel("Date of birth", birthday.AddYears(DateTime.Now.Year - age - birthday.Year - (birthday.AddYears(DateTime.Now.Year - birthday.Year) > DateTime.Today ? 1 : 0)).ToShortDateString(), helperService, popupService),
                 new PersonDetailModel("Gender", model.Person.Gender.FirstCharToUpper(), helperService, popupService)
             };
             EmailData = new MvxObservableCollection<PersonDetailModel>
@@ -103,35 +104,44 @@ namespace PersonGenerator.Core.ViewModels
             logger.LogTrace($"{TAG}.{nameof(UpdateFavoriteState)}");
 
             // The flag is flipped first so the UI reacts at once; each failure branch below flips
-            // it back when the repository reports zero rows.
-            Model.IsFavorite = !Model.IsFavorite;
+            // it back when the repository reports zero rows or throws. The task acts on the value
+            // this call set, even if a second tap flips the flag again before it runs.
+            var isFavorite = Model.IsFavorite = !Model.IsFavorite;
 
             // Runs off the calling thread and is not awaited, so callers return before the
             // database write and toast happen.
             Task.Run(async () =>{
-                if(!Model.IsFavorite)
+                try
                 {
-                    // A delete of zero rows is treated as failure and the model is marked
-                    // favourite again.
-                    if (await _favoriteRepository.Delete(Model.Entity) != 0)
+                    if(!isFavorite)
                     {
-                        ShowToast("Removed from favorites");
-                        messenger.Publish(new DeleteFavoriteMessage(this,Model.Entity.Id));
+                        // A delete of zero rows is treated as failure and the model is marked
+                        // favourite again.
+                        if (await _favoriteRepository.Delete(Model.Entity) != 0)
+                        {
+                            ShowToast("Removed from favorites");
+                            messenger.Publish(new DeleteFavoriteMessage(this,Model.Entity.Id));
+                        }
+                        else Model.IsFavorite = !Model.IsFavorite;
                     }
-                    else Model.IsFavorite = !Model.IsFavorite;
+                    else
+                    {
+                        var entity = new FavoriteEntity(Model);
+                        if (await _favoriteRepository.Insert(entity) != 0)
+                        {
+                            // The new entity is kept on the model so a later removal can delete that
+                            // row by its id.
+                            Model.Entity = entity;
+                            ShowToast("Added to favorites");
+                            messenger.Publish(new AddFavoriteMessage(this,new FavoriteModel(entity)));
+                        }
+                        else  Model.IsFavorite = !Model.IsFavorite;
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    var entity = new FavoriteEntity(Model);
-                    if (await _favoriteRepository.Insert(entity) != 0)
-                    {
-                        // The new entity is kept on the model so a later removal can delete that
-                        // row by its id.
-                        Model.Entity = entity;
-                        ShowToast("Added to favorites");
-                        messenger.Publish(new AddFavoriteMessage(this,new FavoriteModel(entity)));
-                    }
-                    else  Model.IsFavorite = !Model.IsFavorite;
+                    logger.LogError(ex, "");
+                    Model.IsFavorite = !isFavorite;
                 }
 
             });

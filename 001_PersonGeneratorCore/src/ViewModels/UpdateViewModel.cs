@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MvvmCross;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -29,23 +30,32 @@ public class UpdateViewModel : BaseViewModel
         // view.
         Task.Run(async () =>
         {
-            // The purchase is queried only on the first run and only when online; otherwise the
-            // stored IsDisabledAds value stays as it is.
-            if (SettingsService.AppRunCount == 0 && Mvx.IoCProvider.Resolve<IHelperService>().IsConnected)
+            try
             {
-                SettingsService.IsDisabledAds = await Mvx.IoCProvider.Resolve<IBillingService>().CheckIsPurchased();
+                // The purchase is queried only on the first run and only when online; otherwise the
+                // stored IsDisabledAds value stays as it is.
+                if (SettingsService.AppRunCount == 0 && Mvx.IoCProvider.Resolve<IHelperService>().IsConnected)
+                {
+                    SettingsService.IsDisabledAds = await Mvx.IoCProvider.Resolve<IBillingService>().CheckIsPurchased();
+                }
+
+                if (!string.IsNullOrEmpty(SettingsService.Favorite))
+                {
+                    IDatabaseService databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
+                    IRepository<FavoriteEntity> favoriteRepository = new Repository<FavoriteEntity>(databaseService.Connection);
+
+                    // Each favourite stored as JSON in settings becomes one database row.
+                    await Task.WhenAll(JsonConvert.DeserializeObject<List<PersonModel>>(SettingsService.Favorite).Select(x => favoriteRepository.Insert(new FavoriteEntity(x))));
+                    // Cleared only after all inserts so a later run does not import them again; if
+                    // deserializing throws, the string stays and the import is tried again.
+                    SettingsService.Favorite = string.Empty;
+                }
             }
-
-            if (!string.IsNullOrEmpty(SettingsService.Favorite))
+            catch (Exception ex)
             {
-                IDatabaseService databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
-                IRepository<FavoriteEntity> favoriteRepository = new Repository<FavoriteEntity>(databaseService.Connection);
-
-                // Each favourite stored as JSON in settings becomes one database row.
-                JsonConvert.DeserializeObject<List<PersonModel>>(SettingsService.Favorite).ForEach(x => favoriteRepository.Insert(new FavoriteEntity(x)));
-                // Cleared only after all inserts so a later run does not import them again; if
-                // deserializing throws, the string stays and the import is tried again.
-                SettingsService.Favorite = string.Empty;
+                // A failed check or import is logged and the launch goes on, so the user is not
+                // left on this screen.
+                logger.LogError(ex, "");
             }
 
             // Incremented after the check above, so the purchase query happens once per install.

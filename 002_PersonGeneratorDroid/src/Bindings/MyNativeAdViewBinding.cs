@@ -36,29 +36,29 @@ public class MyNativeAdViewBinding : MvxTargetBinding<FrameLayout, Guid>
         
         try
         {
-            // An empty frame always takes a new ad from the pool, even if this id already has one
-            // cached.
-            if(Target.ChildCount == 0)
+            // Shown again here, as a recycled frame may have been hidden while the pool was empty.
+            Target.Visibility = Android.Views.ViewStates.Visible;
+
+            // An empty frame takes a new ad from the pool unless this id already has one cached.
+            if(Target.ChildCount == 0 && !MainApplication.NativeAdManager.CachedAds.ContainsKey(uuid))
             {
                 var ad = MainApplication.NativeAdManager.GetAd();
                 if (ad != null)
                 {
-                    // Dictionary.Add throws when the id is already present; the catch below logs
-                    // it and the frame stays unchanged.
                     MainApplication.NativeAdManager.CachedAds.Add(uuid, ad);
                     Target.RemoveAllViews();
                     Target.AddView(new MyNativeAdView(Platform.CurrentActivity!, ad));
                 }
                 else
                 {
-                    // Hidden when the pool is empty; nothing here makes it visible again, so a
-                    // recycled view stays hidden.
+                    // Hidden when the pool is empty, until the frame is bound again.
                     Target.Visibility = Android.Views.ViewStates.Gone;
                 }
             }
             else if (MainApplication.NativeAdManager.CachedAds.ContainsKey(uuid))
             {
-                // A recycled frame gets this id's own ad again, not the ad of its earlier item.
+                // A recycled or new frame gets this id's own ad again, not the ad of its earlier
+                // item.
                 Target.RemoveAllViews();
                 Target.AddView(new MyNativeAdView(Platform.CurrentActivity!, 
                     MainApplication.NativeAdManager.CachedAds[uuid]));

@@ -91,8 +91,8 @@ public class AppOpenAdManager : BaseAdManager, ILifecycleObserver
                 AppOpenAd!.FullScreenContentCallback = new FullScreenOpenAppContentCallback(this);
             }
        
-            // Needs a started or resumed activity; currentActivity is null after an activity is
-            // destroyed.
+            // Needs a started or resumed activity; currentActivity is null once the current
+            // activity is destroyed.
             AppOpenAd.Show(currentActivity!);
             
             return true;

@@ -55,9 +55,12 @@ public class BaseAdManager : Java.Lang.Object, Application.IActivityLifecycleCal
 
     public void OnActivityDestroyed(Activity activity)
     {
-        // Any destroyed activity clears the reference, even if another one is now in front; it is
-        // set again on the next start or resume.
-        currentActivity = null;
+        // Only the current activity's own destruction clears the reference; it is set again on the
+        // next start or resume.
+        if (currentActivity == activity)
+        {
+            currentActivity = null;
+        }
     }
 
     public void OnActivityResumed(Activity activity)

@@ -90,9 +90,9 @@ public class ConsentManager : Java.Lang.Object, IConsentInformationOnConsentInfo
         }
         
         var status = UserMessagingPlatform.GetConsentInformation(_context).ConsentStatus;
-        // Required or Obtained maps to personalised ads ("0"); any other status maps to
-        // non-personalised ("1").
-        if (status is ConsentInformation.ConsentStatus.Required or ConsentInformation.ConsentStatus.Obtained)
+        // Obtained maps to personalised ads ("0"); any other status, such as Required when the form
+        // was closed without a choice, maps to non-personalised ("1").
+        if (status is ConsentInformation.ConsentStatus.Obtained)
         {
             SettingsService.Npa = "0";
         }
@@ -101,7 +101,8 @@ public class ConsentManager : Java.Lang.Object, IConsentInformationOnConsentInfo
             SettingsService.Npa = "1";
         }
 
-        // Set last so a choice is marked as made only after Npa has been written.
-        SettingsService.IsConsentGranted = true;
+        // Set last so a choice is marked as made only after Npa has been written; while consent is
+        // still Required no choice was made, so the form is shown again next launch.
+        SettingsService.IsConsentGranted = status != ConsentInformation.ConsentStatus.Required;
     }
 }

@@ -97,7 +97,7 @@ namespace PersonGenerator.Droid.Services
             }
             catch (ActivityNotFoundException ex)
             {
-                _logger.LogError(TAG, ex.Message);
+                _logger.LogError(ex, TAG + ".SendMail");
                 Toast.MakeText(Context, "No e-mail clients installed", ToastLength.Short).Show();
             }
         }

@@ -419,9 +419,9 @@ namespace PersonGenerator.Droid.Services
                     _editText.RequestFocus();
                     // Places the cursor at the end of any prefilled text.
                     _editText.SetSelection(_editText.Text.Length);
-                    // Forces the keyboard open, because focusing the field alone may not show it
-                    // in a dialog.
-                    inputManager.ToggleSoftInput(ShowFlags.Forced, HideSoftInputFlags.ImplicitOnly);
+                    // Asks for the keyboard, because focusing the field alone may not show it in a
+                    // dialog; not forced, so it closes with the dialog.
+                    inputManager.ShowSoftInput(_editText, ShowFlags.Implicit);
                 }
             }
         }

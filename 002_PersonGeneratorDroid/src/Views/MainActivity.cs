@@ -101,32 +101,39 @@ namespace PersonGenerator.Droid.Views
                         {
                             var outputStream = new Java.IO.FileOutputStream(documentFile.FileDescriptor);
 
-                            var csv = new List<string>();
-                            // The header comes from PersonCsv property names. Each row looks
-                            // values up again by those names, so columns stay in header order.
-                            var properties = TypeDescriptor.GetProperties(typeof(PersonCsv)).OfType<PropertyDescriptor>();
-                            var header = String.Join(",", properties.ToList().Select(x => x.Name));
-                            csv.Add(header);
-
-                            var list = FavoriteFragment.Instance.ViewModel.Results.Select(x=>x.Person).Select(x => new PersonCsv(x)).ToList();
-                            // Values are joined with commas and are not quoted, so a value
-                            // containing a comma or newline shifts the columns of that row.
-                            var newLines = list.Select(row => string.Join(",", header.Split(',').Select(a => row.GetType().GetProperty(a).GetValue(row))));
-                            csv.AddRange(newLines);
-
-                            foreach (var line in csv)
+                            try
                             {
-                                // Encoded as UTF-8, so names with accents or other scripts stay intact.
-                                outputStream.Write(System.Text.Encoding.UTF8.GetBytes(line));
-                                outputStream.Write(System.Text.Encoding.UTF8.GetBytes("\n"));
-                            }
-                            outputStream.Close();
-                            documentFile.Close();
-                        }
+                                var csv = new List<string>();
+                                // The header comes from PersonCsv property names. Each row looks
+                                // values up again by those names, so columns stay in header order.
+                                var properties = TypeDescriptor.GetProperties(typeof(PersonCsv)).OfType<PropertyDescriptor>();
+                                var header = String.Join(",", properties.ToList().Select(x => x.Name));
+                                csv.Add(header);
 
-                        // Also shown when the descriptor comes back null and nothing was written.
-                        ViewModel.ShowToast("File has been successfully saved in downloads folder.", true);
-                        return;
+                                var list = FavoriteFragment.Instance.ViewModel.Results.Select(x=>x.Person).Select(x => new PersonCsv(x)).ToList();
+                                // Values are joined with commas and are not quoted, so a value
+                                // containing a comma or newline shifts the columns of that row.
+                                var newLines = list.Select(row => string.Join(",", header.Split(',').Select(a => row.GetType().GetProperty(a).GetValue(row))));
+                                csv.AddRange(newLines);
+
+                                foreach (var line in csv)
+                                {
+                                    // Encoded as UTF-8, so names with accents or other scripts stay intact.
+                                    outputStream.Write(System.Text.Encoding.UTF8.GetBytes(line));
+                                    outputStream.Write(System.Text.Encoding.UTF8.GetBytes("\n"));
+                                }
+                            }
+                            finally
+                            {
+                                // Closed even when writing fails, so the data written is flushed
+                                // and no handle is left open.
+                                outputStream.Close();
+                                documentFile.Close();
+                            }
+
+                            ViewModel.ShowToast("File has been successfully saved in downloads folder.", true);
+                            return;
+                        }
                     }
                     catch (Exception e)
                     {
@@ -208,7 +215,7 @@ namespace PersonGenerator.Droid.Views
             // before the request, so a failed request is not retried the same day.
             if (SettingsService.LastRequestReviewDate < DateTime.Today && SettingsService.AppRunCount > 10)
             {
-                SettingsService.LastRequestReviewDate = DateTime.UtcNow;
+                SettingsService.LastRequestReviewDate = DateTime.Now;
                 Plugin.StoreReview.CrossStoreReview.Current.RequestReview(false);
             }
         }

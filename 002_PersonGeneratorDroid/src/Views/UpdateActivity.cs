@@ -52,8 +52,8 @@ namespace PersonGenerator.Droid.Views
 
             try
             {
-                // If creating the manager or querying update info throws, the activity never
-                // reaches Conitinue and stays on this screen.
+                // If creating the manager or querying update info throws, the launch goes on as if
+                // no update were available.
                 appUpdateManager = AppUpdateManagerFactory.Create(this);
                 var appUpdateInfoTask = appUpdateManager.AppUpdateInfo;
                 appUpdateInfoTask.AddOnSuccessListener(this);
@@ -62,6 +62,7 @@ namespace PersonGenerator.Droid.Views
             catch (Exception e)
             {
                 Log.Error(TAG, e.Message);
+                Conitinue();
             }
         }
 

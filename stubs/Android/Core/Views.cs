@@ -237,12 +237,10 @@ namespace Android.Views.InputMethods
 {
     public enum ImeAction { Done = 6 }
 
-    public enum ShowFlags { Forced = 2 }
-
-    public enum HideSoftInputFlags { ImplicitOnly = 1 }
+    public enum ShowFlags { Implicit = 1 }
 
     public class InputMethodManager : Java.Lang.Object
     {
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
+        public void ShowSoftInput(View view, ShowFlags flags) { }
     }
 }
