@@ -52,6 +52,10 @@ public abstract class DeviceTest : IDisposable
 
     protected void WaitForOutput(string line) => Assert.True(Device.WaitFor(() => Device.Output.Contains(line)), string.Join("\n", Device.Output));
 
+    /// <summary>A favourite as the legacy settings JSON holds it.</summary>
+    protected static string Legacy(string first, string last, string email, DateTime dob, int age) =>
+        $$"""{"Person":{"gender":"female","name":{"first":"{{first}}","last":"{{last}}"},"location":{"street":{"number":1,"name":"Rue Haute"},"city":"Lyon","state":"Rhône","postcode":69001},"email":"{{email}}","login":{"username":"u","password":"p"},"dob":{"date":"{{dob:yyyy-MM-dd}}T12:00:00Z","age":{{age}}},"phone":"1","picture":{"large":"l","medium":"m","thumbnail":"t"},"nat":"FR"},"IsFavorite":true}""";
+
     protected static Activity Top => ActivityThread.TopActivity;
 
     public void Dispose() => Device?.Dispose();

@@ -125,10 +125,6 @@ public class FavoritesTests(PeopleApiFixture fixture) : DeviceTest(fixture)
         Assert.Equal(people.Select(p => p.Name.ToString()).Order(), lines.Skip(1).Select(l => l.Split(',')[0]).Order());
     }
 
-    /// <summary>A favourite as the legacy settings JSON holds it.</summary>
-    private static string Legacy(string first, string last, string email, DateTime dob, int age) =>
-        $$"""{"Person":{"gender":"female","name":{"first":"{{first}}","last":"{{last}}"},"location":{"street":{"number":1,"name":"Rue Haute"},"city":"Lyon","state":"Rhône","postcode":69001},"email":"{{email}}","login":{"username":"u","password":"p"},"dob":{"date":"{{dob:yyyy-MM-dd}}T12:00:00Z","age":{{age}}},"phone":"1","picture":{"large":"l","medium":"m","thumbnail":"t"},"nat":"FR"},"IsFavorite":true}""";
-
     [Fact]
     public void SortByName_OrdersTheFullnames()
     {

@@ -12,12 +12,10 @@ namespace PersonGenerator.Tests;
 
 public class LaunchTests(PeopleApiFixture fixture) : DeviceTest(fixture)
 {
-    private const string LegacyFavorite = """[{"Person":{"gender":"female","name":{"first":"Zoé","last":"Lefèvre"},"location":{"street":{"number":3,"name":"Rue Haute"},"city":"Lyon","state":"Rhône","postcode":69001},"email":"zoe.lefevre@example.com","login":{"username":"u","password":"p"},"dob":{"date":"1990-01-01T00:00:00Z","age":36},"phone":"1","picture":{"large":"l","medium":"m","thumbnail":"t"},"nat":"FR"},"IsFavorite":true}]""";
-
     [Fact]
     public void FirstRun_ImportsLegacyFavorites_ThenAsksForPrivacy_AndARestartGoesStraightToMain()
     {
-        Start(false, ("Favorite", LegacyFavorite));
+        Start(false, ("Favorite", $"[{Legacy("Zoé", "Lefèvre", "zoe.lefevre@example.com", new DateTime(1990, 1, 1), 36)}]"));
 
         Assert.Contains("ad: app open shown", Device.Output);
         Assert.IsType<PrivacyActivity>(Top);

@@ -17,7 +17,7 @@ public class PersonCsv
         Firstname = person.Name.First.FirstCharToUpper();
         Surname = person.Name.Last.FirstCharToUpper();
         Age = age;
-        DateOfBirth = birthday.AddYears(DateTime.Now.Year - age - birthday.Year - (birthday.AddYears(DateTime.Now.Year - birthday.Year) > DateTime.Today ? 1 : 0)).ToShortDateString();
+        DateOfBirth = Helpers.GetBirthDate(birthday, age).ToShortDateString();
         Gender = person.Gender.FirstCharToUpper();
         Email = person.Email;
         Phone = person.Phone;

@@ -58,8 +58,7 @@ namespace PersonGenerator.Core.ViewModels
             Fullname = $"{model.Person.Name}";
             Flag =model.Person.Nat.ToLower();
             // Age comes from a helper that also takes gender and the thumbnail, so it can differ
-            // from Dob.Age; the birth date below is shifted to agree with it, a year further back
-            // while this year's birthday is still to come.
+            // from Dob.Age; the birth date below is shifted to agree with it.
             var age = Helpers.GetAge(model.Person.Gender,model.Person.Picture.Thumbnail.ToString(), model.Person.Dob.Age);
             var birthday = model.Person.Dob.Date.Date;
             UserData = new MvxObservableCollection<PersonDetailModel>
@@ -68,7 +67,7 @@ namespace PersonGenerator.Core.ViewModels
                 new PersonDetailModel("Firstname", model.Person.Name.First.FirstCharToUpper(), helperService, popupService),
                 new PersonDetailModel("Surname", model.Person.Name.Last.FirstCharToUpper(), helperService, popupService),
                 new PersonDetailModel("Age", age.ToString(), helperService, popupService),
-                new PersonDetailModel("Date of birth", birthday.AddYears(DateTime.Now.Year - age - birthday.Year - (birthday.AddYears(DateTime.Now.Year - birthday.Year) > DateTime.Today ? 1 : 0)).ToShortDateString(), helperService, popupService),
+                new PersonDetailModel("Date of birth", Helpers.GetBirthDate(birthday, age).ToShortDateString(), helperService, popupService),
                 new PersonDetailModel("Gender", model.Person.Gender.FirstCharToUpper(), helperService, popupService)
             };
             EmailData = new MvxObservableCollection<PersonDetailModel>
