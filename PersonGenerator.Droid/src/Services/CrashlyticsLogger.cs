@@ -1,30 +1,64 @@
-using System;
-
+using Firebase.Crashlytics;
+using Java.Lang;
 using Serilog.Core;
 using Serilog.Events;
+using System;
 
-using Firebase.Crashlytics;
+namespace PersonGenerator.Droid.Services
+{
+    /// <summary>
+    /// Serilog sink that writes to Firebase Crashlytics.
+    /// </summary>
+    public partial class CrashlyticsLogger : ILogEventSink
+    {
+        private readonly IFormatProvider _formatProvider;
 
-namespace PersonGenerator.Droid.Services {
-    public partial class CrashlyticsLogger : ILogEventSink {
-
-        public class ExceptionWithNoStackTrace : Exception {
-            public ExceptionWithNoStackTrace(string message) : base(message: message) {
-            }
+        public CrashlyticsLogger(IFormatProvider formatProvider)
+        {
+            _formatProvider = formatProvider;
         }
 
         /// <summary>
-        /// The exception Emit records for an error event.
+        /// Each event is rendered with the injected format provider and prefixed with its level.
+        /// Verbose events match no case and are dropped.
         /// </summary>
-        private static Exception Recordable(Exception exception) {
-            // Only an exact System.Exception is wrapped, and its stack trace goes into the
-            // message text. Subclasses are recorded as they are.
-            if (!exception.GetType().Equals(typeof(Exception)))
-                return exception;
-            else {
-                var specialException = new ExceptionWithNoStackTrace($"CrashlyticsLogger Exception: {exception.Message}" +
-                    $"\n{exception.StackTrace}");
-                return specialException;
+        public void Emit(LogEvent logEvent)
+        {
+            var message = logEvent.RenderMessage(_formatProvider);
+
+            var crashlytics = FirebaseCrashlytics.Instance;
+
+            switch (logEvent.Level)
+            {
+                case LogEventLevel.Information:
+                    crashlytics.Log("INFO: " + message);
+                    break;
+
+                case LogEventLevel.Debug:
+                    crashlytics.Log("DEBUG: " + message);
+                    break;
+
+                case LogEventLevel.Warning:
+                    crashlytics.Log("WARNING: " + message);
+                    break;
+
+                case LogEventLevel.Error:
+                    crashlytics.Log("ERROR: " + message);
+                    // Only Error and Fatal with an attached exception record a non-fatal report;
+                    // plain messages only go into the breadcrumb log.
+                    if (logEvent.Exception != null)
+                    {
+                        crashlytics.RecordException(Throwable.FromException(Recordable(logEvent.Exception)));
+                    }
+                    break;
+
+                case LogEventLevel.Fatal:
+                    crashlytics.Log("FATAL: " + message);
+                    if (logEvent.Exception != null)
+                    {
+                        crashlytics.RecordException(Throwable.FromException(Recordable(logEvent.Exception)));
+                    }
+                    break;
             }
         }
     }
