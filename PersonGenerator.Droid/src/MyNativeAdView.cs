@@ -17,11 +17,11 @@ namespace PersonGenerator.Droid
             // itself, which is why the result casts to FrameLayout.
             var frameLayout = inflater.Inflate(Resource.Layout.native_ad_1, this) as FrameLayout;
 
-            var temp = frameLayout.FindViewById<TemplateView>(Resource.Id.my_template);
+            var templateView = frameLayout.FindViewById<TemplateView>(Resource.Id.my_template);
             // Styles are applied before the ad is set, so the ad is drawn on a white main
             // background.
-            temp.SetStyles(new NativeTemplateStyle.Builder().WithMainBackgroundColor(new ColorDrawable(Android.Graphics.Color.White)).Build());
-            temp.SetNativeAd(nativeAd);
+            templateView.SetStyles(new NativeTemplateStyle.Builder().WithMainBackgroundColor(new ColorDrawable(Android.Graphics.Color.White)).Build());
+            templateView.SetNativeAd(nativeAd);
         }
     }
 }

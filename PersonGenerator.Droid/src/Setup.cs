@@ -80,7 +80,7 @@ namespace PersonGenerator.Droid {
         }
 
         protected override ILoggerFactory CreateLogFactory() {
-            var xamarinDebugLoggerProvider = new CrashlyticsLogger(null);
+            var crashlyticsLogger = new CrashlyticsLogger(null);
 
             // The global Serilog logger must be assigned before the factory is created, because a
             // factory with no logger argument writes through Log.Logger. Events go to Android log
@@ -88,7 +88,7 @@ namespace PersonGenerator.Droid {
             Serilog.Log.Logger = new Serilog.LoggerConfiguration()
                .MinimumLevel.Debug()
                .WriteTo.AndroidLog()
-               .WriteTo.Sink(xamarinDebugLoggerProvider)
+               .WriteTo.Sink(crashlyticsLogger)
                .CreateLogger();
             return new SerilogLoggerFactory();
         }

@@ -7,7 +7,7 @@ namespace PersonGenerator.Core.Services;
 public interface IPopupService
 {
     /// <summary>The text of the last confirmed input popup, set before its action runs.</summary>
-    string InputText_1 { get; set; }
+    string InputText { get; set; }
 
     void ShowPopup(string title, string content, string firstButtonText, Action firstButtonAction, string secondButtonText = null, Action secondButtonAction = null, bool isCancelable = true);
 

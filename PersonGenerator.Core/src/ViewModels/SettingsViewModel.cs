@@ -33,7 +33,7 @@ namespace PersonGenerator.Core.ViewModels
         {
             _favoriteRepository = new Repository<FavoriteEntity>(Connection);
 
-            RefreshRadioModels();
+            RefreshCheckBoxModels();
         }
         #endregion
 
@@ -42,9 +42,9 @@ namespace PersonGenerator.Core.ViewModels
         /// Rebuilds both checkbox lists from the stored settings. Cancelling a popup calls this so
         /// ticks the user changed but never confirmed are thrown away.
         /// </summary>
-        private void RefreshRadioModels()
+        private void RefreshCheckBoxModels()
         {
-            logger.LogTrace(TAG + "." + nameof(RefreshRadioModels));
+            logger.LogTrace(TAG + "." + nameof(RefreshCheckBoxModels));
 
             // StringValue is the Gender enum name, the same form SelectedGender stores and
             // GenderIcon checks.
@@ -173,7 +173,7 @@ namespace PersonGenerator.Core.ViewModels
                 {
                     // The popup changed the shared models directly, so they are rebuilt to drop
                     // the unconfirmed ticks.
-                    RefreshRadioModels();
+                    RefreshCheckBoxModels();
                 }
             );
         });
@@ -197,7 +197,7 @@ namespace PersonGenerator.Core.ViewModels
                 },
                 cancelAction: () =>
                 {
-                    RefreshRadioModels();
+                    RefreshCheckBoxModels();
                 }
             );
         });
@@ -215,7 +215,7 @@ namespace PersonGenerator.Core.ViewModels
                 {
                     // The input is saved as typed, even when it is empty, and the generator is
                     // asked to reload with it.
-                    SettingsService.SelectedEmail = popupService.InputText_1;
+                    SettingsService.SelectedEmail = popupService.InputText;
 
                     messenger.Publish(new ReloadGeneratorMessage(this));
                 },

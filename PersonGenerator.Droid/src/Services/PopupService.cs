@@ -52,7 +52,7 @@ namespace PersonGenerator.Droid.Services
         /// Holds the text from the last confirmed input popup. It is set just before that popup's
         /// button action runs, so the action can read it.
         /// </summary>
-        public string InputText_1 { get; set; }
+        public string InputText { get; set; }
 
         public void ShowPopup(string title, string content, string firstButtonText, Action firstButtonAction, string secondButtonText, Action secondButtonAction, bool isCancelable = true)
         {
@@ -122,7 +122,7 @@ namespace PersonGenerator.Droid.Services
                             {
                                 // The text is copied before buttonAction runs, so the action sees
                                 // the value that was just entered.
-                                InputText_1 = editText.Text;
+                                InputText = editText.Text;
                                 buttonAction();
                                 ((AlertDialog)s).Hide();
                              })

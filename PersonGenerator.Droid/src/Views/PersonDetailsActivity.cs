@@ -28,11 +28,11 @@ namespace PersonGenerator.Droid.Views
         [BindView(Resource.Id.locationImageButton)]
         ImageButton locationImageButton;
         [BindView(Resource.Id.recyclerView_1)]
-        MvvmCross.DroidX.RecyclerView.MvxRecyclerView recyclerView_1;
+        MvvmCross.DroidX.RecyclerView.MvxRecyclerView userDataRecyclerView;
         [BindView(Resource.Id.recyclerView_2)]
-        MvvmCross.DroidX.RecyclerView.MvxRecyclerView recyclerView_2;
+        MvvmCross.DroidX.RecyclerView.MvxRecyclerView emailDataRecyclerView;
         [BindView(Resource.Id.recyclerView_3)]
-        MvvmCross.DroidX.RecyclerView.MvxRecyclerView recyclerView_3;
+        MvvmCross.DroidX.RecyclerView.MvxRecyclerView locationDataRecyclerView;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -48,9 +48,9 @@ namespace PersonGenerator.Droid.Views
             // activity is alive.
             AddMenuProvider(this);
 
-            OptimizeRecyclerView(recyclerView_1);
-            OptimizeRecyclerView(recyclerView_2);
-            OptimizeRecyclerView(recyclerView_3);
+            OptimizeRecyclerView(userDataRecyclerView);
+            OptimizeRecyclerView(emailDataRecyclerView);
+            OptimizeRecyclerView(locationDataRecyclerView);
 
             // Each subscription is undone in OnDestroy; otherwise the view model would keep a
             // reference to this destroyed activity and call into its views.

@@ -38,7 +38,7 @@ namespace PersonGenerator.Droid.Views
             // the ad and then the main screen.
             if (requestCode == UPDATE_REQUEST_CODE)
             {
-                Conitinue();
+                Continue();
             }
         }
 
@@ -62,7 +62,7 @@ namespace PersonGenerator.Droid.Views
             catch (Exception e)
             {
                 Log.Error(TAG, e.Message);
-                Conitinue();
+                Continue();
             }
         }
 
@@ -90,9 +90,9 @@ namespace PersonGenerator.Droid.Views
             ViewModel.Continue();
         }
 
-        private void Conitinue()
+        private void Continue()
         {
-            logger.LogTrace(TAG + ".Conitinue");
+            logger.LogTrace(TAG + ".Continue");
             // When no fetch is started, it waits 2000 ms and then tries to show whatever ad is
             // already cached, so launch is never blocked for longer.
             if (!MainApplication.AppOpenAdManager.FetchAdUpdateView(OnAdLoadedEvent, OnAdFailedToLoadEvent))
@@ -128,7 +128,7 @@ namespace PersonGenerator.Droid.Views
                 }
                 else
                 {
-                    Conitinue();
+                    Continue();
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace PersonGenerator.Droid.Views
             logger.LogError(ex, "");
             // A failed update check must not block launch, so it continues as if no update were
             // available.
-            Conitinue();
+            Continue();
         }
     }
 }
