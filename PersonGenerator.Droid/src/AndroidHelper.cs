@@ -28,7 +28,7 @@ namespace PersonGenerator.Droid
         public static void SetColorFilter(Drawable drawable, Color color) {
             // API 29 added BlendModeColorFilter; older devices use the PorterDuff overload. A null
             // drawable is ignored on both paths.
-            if ((int)Build.VERSION.SdkInt >= 29) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q) {
                 drawable?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
                 drawable?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
             }

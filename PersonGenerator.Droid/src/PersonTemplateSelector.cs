@@ -7,12 +7,8 @@ namespace PersonGenerator.Droid {
         private const int PersonViewType = 1;
         private const int AdViewType = 2;
 
-        /// <summary>
-        /// These are fixed layout resource ids returned as-is; they must equal the generated ids
-        /// for the item layouts.
-        /// </summary>
-        private const int PersonItemLayoutId = 2131558483;
-        private const int AdItemLayoutId = 2131558481;
+        private const int PersonItemLayoutId = Resource.Layout.item_person;
+        private const int AdItemLayoutId = Resource.Layout.item_ad;
 
         public int ItemTemplateId { get; set; }
 

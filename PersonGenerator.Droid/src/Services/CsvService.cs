@@ -33,7 +33,8 @@ namespace PersonGenerator.Droid.Services
 
         /// <summary>
         /// On the dialog path, items are not written here; the picked location comes back to
-        /// MainActivity under request code 12, and that result handler must do the writing.
+        /// MainActivity under CREATE_FILE_REQUEST_CODE, and that result handler must do the
+        /// writing.
         /// </summary>
         public void SaveCsv(List<Core.Models.PersonCsv> items, string fileName)
         {
@@ -49,7 +50,7 @@ namespace PersonGenerator.Droid.Services
                     // being read as a folder.
                     intent.PutExtra(Intent.ExtraTitle, fileName.Replace("/", "-"));
                     intent.PutExtra(DocumentsContract.ExtraInitialUri, Android.Net.Uri.Parse("/Downloads"));
-                    MainActivity.Instance.StartActivityForResult(intent, 12);
+                    MainActivity.Instance.StartActivityForResult(intent, MainActivity.CREATE_FILE_REQUEST_CODE);
                 }
                 else
                 {

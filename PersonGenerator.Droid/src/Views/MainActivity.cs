@@ -38,7 +38,7 @@ namespace PersonGenerator.Droid.Views
     public class MainActivity : BaseActivity<MainViewModel>, ViewPager.IOnPageChangeListener,
         NavigationBarView.IOnItemSelectedListener
     {
-        private const int CREATE_FILE_REQUEST_CODE = 12;
+        public const int CREATE_FILE_REQUEST_CODE = 12;
 
         public static MainActivity Instance { get; set; }
         private AdView adView;
