@@ -30,10 +30,8 @@ namespace PersonGenerator.Droid
             // drawable is ignored on both paths.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Q) {
                 drawable?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
-                drawable?.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
             }
             else {
-                drawable?.SetColorFilter(color, PorterDuff.Mode.SrcAtop);
                 drawable?.SetColorFilter(color, PorterDuff.Mode.SrcAtop);
             }
         }

@@ -110,7 +110,7 @@ namespace PersonGenerator.Droid {
         //"please_preserve_ratingbar"
         public void Include(RatingBar ratingBar) {
             ratingBar.RatingBarChange += (object sender, RatingBar.RatingBarChangeEventArgs args) => {
-                ratingBar.Rating = (float)(0 + ratingBar.Rating);
+                ratingBar.Rating = 0 + ratingBar.Rating;
             };
         }
 
@@ -163,7 +163,7 @@ namespace PersonGenerator.Droid {
         //"please_preserve_mvxnavigationservice"
         public void Include(MvxNavigationService service, IMvxViewModelLoader loader, IMvxViewDispatcher viewDispatcher) {
             // Calling the constructor keeps it even though the arguments are irrelevant here.
-            service = new MvxNavigationService((IMvxViewModelLoader)null, viewDispatcher, Mvx.IoCProvider);
+            service = new MvxNavigationService(null, viewDispatcher, Mvx.IoCProvider);
         }
 
         /// <summary>

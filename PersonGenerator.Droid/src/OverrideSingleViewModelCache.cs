@@ -27,8 +27,7 @@ namespace PersonGenerator.Droid {
 
             // A fresh key on every cache call means a bundle saved by an earlier Cache call no
             // longer matches.
-            var cacheKey = Guid.NewGuid();
-            _currentCacheKey = cacheKey.ToString();
+            _currentCacheKey = Guid.NewGuid().ToString();
             _viewModel = toCache;
             bundle.PutString(BundleCacheKey, _currentCacheKey);
         }

@@ -83,8 +83,7 @@ namespace PersonGenerator.Droid.Views
                 inflater.Inflate(Resource.Menu.favorite_menu, menu);
 
                 var actionViewItem = menu.FindItem(Resource.Id.menu_search);
-                var v1 = actionViewItem.ActionView;
-                searchView = v1.JavaCast<SearchView>();
+                searchView = actionViewItem.ActionView.JavaCast<SearchView>();
                 // Without this, the expanded search field would be capped at the toolbar's default
                 // width.
                 searchView.MaxWidth = int.MaxValue;
